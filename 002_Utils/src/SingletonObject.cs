@@ -1,0 +1,4 @@
+public interface SingletonObject
+{
+	void Initialize();
+}
