@@ -113,39 +113,19 @@ public class GameTests : Frames
         Assert.True(Shown("SummaryUIPanel"));
     }
 
-    [Fact]
-    public void DogWinsWith25TapsWithinTheTime()
+    /// <summary> Dog: 25 taps within 4 s. Selfie: a tap while safe. Skateboard: a tap in the action window. </summary>
+    [Theory]
+    [InlineData(Game.EPlayState.Dog, "click 25|wait 0.6", "click 24|wait 4.2")]
+    [InlineData(Game.EPlayState.Selfie, "wait 0.4|call SetSafe|click|wait 2.2", "wait 0.4|call SetUnsafe|click|wait 2.2")]
+    [InlineData(Game.EPlayState.Skateboard, "wait 0.4|call OnCanActionWindow|click|wait 2", "wait 0.4|call OnCantActionWindow|click|wait 2")]
+    public void TapMiniGameWinsAPointOrLosesTheRun(Game.EPlayState miniGame, string win, string lose)
     {
-        Play(Game.EPlayState.Dog);
-        Run("click 25", "wait 0.6");
+        Play(miniGame);
+        Run(win.Split('|'));
         Assert.Equal(1, Score);
 
-        Play(Game.EPlayState.Dog);
-        Run("click 24", "wait 4.2");
-        Assert.True(Shown("SummaryUIPanel"));
-    }
-
-    [Fact]
-    public void SelfieWinsWithATapWhileSafe()
-    {
-        Play(Game.EPlayState.Selfie);
-        Run("wait 0.4", "call SetSafe", "click", "wait 2.2");
-        Assert.Equal(1, Score);
-
-        Play(Game.EPlayState.Selfie);
-        Run("wait 0.4", "call SetUnsafe", "click", "wait 2.2");
-        Assert.True(Shown("SummaryUIPanel"));
-    }
-
-    [Fact]
-    public void SkateboardWinsWithATapInTheActionWindow()
-    {
-        Play(Game.EPlayState.Skateboard);
-        Run("wait 0.4", "call OnCanActionWindow", "click", "wait 2");
-        Assert.Equal(1, Score);
-
-        Play(Game.EPlayState.Skateboard);
-        Run("wait 0.4", "call OnCantActionWindow", "click", "wait 2");
+        Play(miniGame);
+        Run(lose.Split('|'));
         Assert.True(Shown("SummaryUIPanel"));
     }
 
