@@ -38,14 +38,18 @@ public class DownloaderTests : Frames
     [Fact]
     public void FailedOnlineSourceFallsBackToTheSavedBackup()
     {
-        string url = ClosedUrl();
-        StreamingAssetsDataSource.SaveData(StreamingAssetsDataSource.ParseUrlToFileName(url), "backup", null);
-
-        foreach (var behaviour in new[] { CacheUsingBehaviour.Default, CacheUsingBehaviour.ForceGettingCache })
+        foreach (var platform in new[] { RuntimePlatform.LinuxPlayer, RuntimePlatform.IPhonePlayer })
         {
-            var result = Download(new OnlineDataSource(url), behaviour);
-            Assert.True(result.Success);
-            Assert.Equal("backup", result.Data);
+            Application.platform = platform;
+            string url = ClosedUrl();
+            StreamingAssetsDataSource.SaveData(StreamingAssetsDataSource.ParseUrlToFileName(url), "backup", null);
+
+            foreach (var behaviour in new[] { CacheUsingBehaviour.Default, CacheUsingBehaviour.ForceGettingCache })
+            {
+                var result = Download(new OnlineDataSource(url), behaviour);
+                Assert.True(result.Success);
+                Assert.Equal("backup", result.Data);
+            }
         }
     }
 

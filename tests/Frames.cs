@@ -15,6 +15,7 @@ public abstract class Frames
     protected Frames()
     {
         Application.dataPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Application.platform = RuntimePlatform.LinuxPlayer;
         Host.Paced = false;
         Host.RegisterScenes();
         Engine.Objects.Clear();

@@ -164,7 +164,7 @@ public class GameTests : Frames
 
         Run("press MainMenuButton");
         Assert.True(Shown("SummaryUIPanel"));
-        Run("wait 0.3", "key Space");
+        Run("wait 0.3", "press MainMenuButton");
         Assert.True(Shown("MainMenuUIPanel"));
         Assert.False(Shown("SummaryUIPanel") || Shown("BlockingScreen"));
 

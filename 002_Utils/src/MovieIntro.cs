@@ -12,7 +12,7 @@ public class MovieIntro : MonoBehaviour {
 
 
     void Update() {
-        if (player.time > player.clip.length) {
+        if (player.time >= player.clip.length) {
             NextScene();
         }
     }

@@ -69,7 +69,7 @@ public class SummaryUIPanel : UIPanel, SingletonObject
 	{
 		if (Elapsed > 0.3f)
 		{
-			Game.Instance.GoToMainMenu();
+			Game.Instance.RestartGame();
 		}
 		
 	}

@@ -308,10 +308,14 @@ namespace UnityEngine
         public static void Log(object message, Object context) => Console.WriteLine(message);
     }
 
+    public enum RuntimePlatform { LinuxPlayer, IPhonePlayer }
+
+    /// <summary> The host sets the platform; on iOS StreamingAssets is the Raw folder. </summary>
     public static class Application
     {
         public static string dataPath = Path.Combine(Environment.CurrentDirectory, "Assets");
-        public static string streamingAssetsPath => dataPath + "/StreamingAssets";
+        public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+        public static string streamingAssetsPath => dataPath + (platform == RuntimePlatform.IPhonePlayer ? "/Raw" : "/StreamingAssets");
     }
 
     /// <summary> Kept in PlayerPrefs.json in the data folder; Save writes it. </summary>
@@ -349,7 +353,7 @@ namespace UnityEngine
     }
 
     /// <summary> Reads the local file that its "file:/" url names. </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public readonly bool isDone = true;
         public readonly string error, text;
@@ -367,6 +371,8 @@ namespace UnityEngine
                 error = e.Message;
             }
         }
+
+        public void Dispose() { }
     }
 
     public class Animator : Behaviour

@@ -78,19 +78,19 @@ namespace UnityEngine.Video
         public double length;
     }
 
-    /// <summary> Plays from the start: time advances with the frames while it is enabled. </summary>
+    /// <summary> Plays once from the start: time advances with the frames while it is enabled, up to the clip's end. </summary>
     public class VideoPlayer : MonoBehaviour
     {
         public VideoClip clip;
         public double time;
 
-        void Update() => time += Time.deltaTime;
+        void Update() => time = Math.Min(time + Time.deltaTime, clip.length);
     }
 }
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         string url;
         public bool isNetworkError, isHttpError;
@@ -98,6 +98,8 @@ namespace UnityEngine.Networking
         public readonly DownloadHandler downloadHandler = new DownloadHandler();
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
+
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation { task = Task.Run(Send) };
 

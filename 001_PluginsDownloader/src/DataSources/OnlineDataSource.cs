@@ -17,7 +17,7 @@ namespace Plugins.Downloader.DataSources
         /// </summary>
         public IEnumerator<DownloadResult> DownloadData()
         {
-            UnityWebRequest www     = UnityWebRequest.Get(m_url);
+            using UnityWebRequest www     = UnityWebRequest.Get(m_url);
             var             request = www.SendWebRequest();
             while (request.isDone == false)
             {

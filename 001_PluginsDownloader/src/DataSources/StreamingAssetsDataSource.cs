@@ -25,9 +25,9 @@ namespace Plugins.Downloader.DataSources
         private IEnumerator<DownloadResult> GetData(string path)
         {
             //On mobile devices, only www can read files from the StreamingAssets folder. Therefore, we need to append a "file:/" to access our file in Unity
-            path = "file:/" + Application.dataPath + "/StreamingAssets/" + path;
+            path = "file:/" + Application.streamingAssetsPath + "/" + path;
 
-            WWW www = new WWW(path);
+            using WWW www = new WWW(path);
             while (www.isDone == false)
             {
                 yield return null;
