@@ -74,7 +74,7 @@ public class DogUIPanel : UIPanel, SingletonObject
             {
                 PlayerAnimator.Play("DogScreenAnimationSucces");
                 DogSuccess.Play();
-                StartCoroutine(Delay(0.5f, Success));
+                StartCoroutine(Delay(EndSceneDuration, Success));
                 enabled = false;
             }
             else if (Elapsed >= Duration)
@@ -82,7 +82,7 @@ public class DogUIPanel : UIPanel, SingletonObject
 
                 PlayerAnimator.Play("DogScreenAnimationFailanim");
                 DogEat.Play();
-                StartCoroutine(Delay(0.5f, Fail));
+                StartCoroutine(Delay(EndSceneDuration, Fail));
                 enabled = false;
             }
 
