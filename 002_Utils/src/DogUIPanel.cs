@@ -104,9 +104,9 @@ public class DogUIPanel : UIPanel, SingletonObject
         Game.Instance.OnSceneSuccessed?.Invoke();
     }
 
-    IEnumerator Delay(float delay, System.Action success)
+    IEnumerator Delay(float delay, System.Action action)
     {
         yield return new WaitForSeconds(delay);
-        success?.Invoke();
+        action?.Invoke();
     }
 }
