@@ -160,13 +160,13 @@ public class Leaderboards : MonoBehaviour
 
 	public void Init()
 	{
-		foreach (Text current in this.ScoresDaily)
+		foreach (Text scoreText in this.ScoresDaily)
 		{
-			current.text = "-----";
+			scoreText.text = "-----";
 		}
-		foreach (Text current2 in this.ScoresGlobal)
+		foreach (Text scoreText in this.ScoresGlobal)
 		{
-			current2.text = "-----";
+			scoreText.text = "-----";
 		}
 		this.Download();
 	}
@@ -242,9 +242,9 @@ public class Leaderboards : MonoBehaviour
 
     private void FillDaily(Downloader.DownloadResult<RootObject> obj)
     {
-        foreach (Text current in this.ScoresDaily)
+        foreach (Text scoreText in this.ScoresDaily)
         {
-            current.text = "-----";
+            scoreText.text = "-----";
         }
 
         if (!obj.Success)
@@ -263,9 +263,9 @@ public class Leaderboards : MonoBehaviour
 
     private void FillGlobal(Downloader.DownloadResult<RootObject> obj)
     {
-        foreach (Text current in this.ScoresGlobal)
+        foreach (Text scoreText in this.ScoresGlobal)
         {
-            current.text = "-----";
+            scoreText.text = "-----";
         }
 
         if (!obj.Success)
