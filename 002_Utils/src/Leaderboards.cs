@@ -254,10 +254,9 @@ public class Leaderboards : MonoBehaviour
 
         dailyResults = obj.Data.dreamlo.leaderboard.entry;
 
-        var dlist = obj.Data.dreamlo.leaderboard.entry;
-        for (int i = 0; i < dlist.Count && i < ScoresDaily.Count; i++)
+        for (int i = 0; i < dailyResults.Count && i < ScoresDaily.Count; i++)
         {
-            ScoresDaily[i].text = string.Concat((i + 1), ". ", dlist[i].name, " - ", dlist[i].score);
+            ScoresDaily[i].text = string.Concat((i + 1), ". ", dailyResults[i].name, " - ", dailyResults[i].score);
         }
     }
 
@@ -275,10 +274,9 @@ public class Leaderboards : MonoBehaviour
 
         globalResults = obj.Data.dreamlo.leaderboard.entry;
 
-        var dlist = obj.Data.dreamlo.leaderboard.entry;
-        for (int i = 0; i < dlist.Count && i < ScoresGlobal.Count; i++)
+        for (int i = 0; i < globalResults.Count && i < ScoresGlobal.Count; i++)
         {
-            ScoresGlobal[i].text = string.Concat((i + 1), ". ", dlist[i].name, " - ", dlist[i].score);
+            ScoresGlobal[i].text = string.Concat((i + 1), ". ", globalResults[i].name, " - ", globalResults[i].score);
         }
 
     }
