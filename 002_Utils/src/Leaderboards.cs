@@ -240,19 +240,19 @@ public class Leaderboards : MonoBehaviour
         }
     }
 
-    private void FillDaily(Downloader.DownloadResult<RootObject> obj)
+    private void FillDaily(Downloader.DownloadResult<RootObject> result)
     {
         foreach (Text scoreText in this.ScoresDaily)
         {
             scoreText.text = "-----";
         }
 
-        if (!obj.Success)
+        if (!result.Success)
         {
             return;
         }
 
-        dailyResults = obj.Data.dreamlo.leaderboard.entry;
+        dailyResults = result.Data.dreamlo.leaderboard.entry;
 
         for (int i = 0; i < dailyResults.Count && i < ScoresDaily.Count; i++)
         {
@@ -260,19 +260,19 @@ public class Leaderboards : MonoBehaviour
         }
     }
 
-    private void FillGlobal(Downloader.DownloadResult<RootObject> obj)
+    private void FillGlobal(Downloader.DownloadResult<RootObject> result)
     {
         foreach (Text scoreText in this.ScoresGlobal)
         {
             scoreText.text = "-----";
         }
 
-        if (!obj.Success)
+        if (!result.Success)
         {
             return;
         }
 
-        globalResults = obj.Data.dreamlo.leaderboard.entry;
+        globalResults = result.Data.dreamlo.leaderboard.entry;
 
         for (int i = 0; i < globalResults.Count && i < ScoresGlobal.Count; i++)
         {
